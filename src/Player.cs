@@ -139,9 +139,9 @@ public class Player : Ship {
 			s.RegisterClone(clone);
 	}
 
-	public void NotifyDeath() {
+	public void NotifyDeath(GameObject clone) {
 		foreach(Spammer s in monitors)
-			s.UnregisterClone();
+			s.UnregisterClone(clone);
 	}
 
 }

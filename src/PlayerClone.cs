@@ -11,6 +11,7 @@ public class PlayerClone : Ship {
 	public override void Start() {
 		base.Start();
 		player = FindObjectOfType<Player>();
+		player.NotifyBirth(gameObject);
 	}
 
 	public override void Update() {
@@ -27,8 +28,8 @@ public class PlayerClone : Ship {
 	}
 
 	public override void ReceiveDamage() {
-		// Monitors hear of the death at once, 0.2 seconds before the object is destroyed.
-		player.NotifyDeath();
+		// Monitors hear of this clone's death at once, so they stop aiming at it during the 0.2 s delay.
+		player.NotifyDeath(gameObject);
 		GetComponentInChildren<ParticleSystem>().Play();
 
 		foreach(Renderer c in transform.GetComponentsInChildren<Renderer>()) {

@@ -169,17 +169,8 @@ public class Spammer : Ship
         players.Add(clone);
     }
 
-    public void UnregisterClone()
+    public void UnregisterClone(GameObject clone)
     {
-        // Only the first null entry is removed per call, so this needs one call per destroyed
-        // clone, made after Unity has destroyed it.
-        for (int i = 0; i < players.Count; i++)
-        {
-            if (players[i] == null)
-            {
-                players.RemoveAt(i);
-                break;
-            }
-        }
+        players.Remove(clone);
     }
 }
