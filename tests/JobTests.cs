@@ -9,31 +9,40 @@ using Object = UnityEngine.Object;
 // The engine's scene is static, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of ../shared/JOBS.md, on objects built by the example's level functions.
-public class JobTests {
-	GameObject bullet;
+// What the tests share: an empty scene with a bullet template, and the level's objects built by the example.
+public abstract class LevelTests {
+	protected GameObject bullet;
 
-	public JobTests() {
+	protected LevelTests() {
 		Host.Clear();
 		bullet = Level.BulletTemplate();
 	}
 
-	internal static void Run(int frames) {
+	protected static void Run(int frames) {
 		for(int i = 0; i < frames; i++)
 			Host.Frame();
 	}
 
-	internal static float Yaw(Component c) => c.transform.rotation.eulerAngles.y;
+	protected static float Yaw(Component c) => c.transform.rotation.eulerAngles.y;
 
-	internal static int Played(Player p, Sounds s) => p.GetComponent<AudioSource>().played.Count(c => c.name == s.ToString());
+	protected static int Played(Player p, Sounds s) => p.GetComponent<AudioSource>().played.Count(c => c.name == s.ToString());
 
-	internal static float Fill() => Object.FindObjectOfType<GameTracker>().Percentage();
+	protected static float Fill() => Object.FindObjectOfType<GameTracker>().Percentage();
 
-	internal static Player StillPlayer(GameObject bullet) {
+	protected Player StillPlayer() {
 		Player p = Level.Player(new Vector3(0, 0, -6), bullet);
 		p.maxSpeed = 0;
 		return p;
 	}
+
+	protected static WormBody[] Chain() {
+		WormBody first = Object.FindObjectOfType<WormBody>();
+		return new[] { first, first.follower, first.follower.follower };
+	}
+}
+
+// One test a job of ../shared/JOBS.md.
+public class JobTests : LevelTests {
 
 	[Fact]
 	public void J1_FliesForwardAndTurnsByTheAxis() {
@@ -70,7 +79,7 @@ public class JobTests {
 
 	[Fact]
 	public void J4_PowerupsLastFiveSecondsButTheGunItsBullets() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Run(1);
 		p.GainPowerup(Powerups.Truesight);
 		p.GainPowerup(Powerups.Gun);
@@ -127,7 +136,7 @@ public class JobTests {
 
 	[Fact]
 	public void J7_TrojanBlinksAndDiesIntoInvisibility() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Level.Camera(p.transform, 1);
 		Trojan t = Level.Ship<Trojan>("Trojan", new Vector3(0, 0, 2), 0, "Shattering", 0);
 		Renderer r = t.GetComponent<Renderer>();
@@ -149,12 +158,12 @@ public class JobTests {
 
 	[Fact]
 	public void J8_WormChasesAndDiesFromTheTailUp() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Level.Camera(p.transform, 2);
 		WormHead w = Level.Worm(new Vector3(0, 0, 4));
 		Run(200);
 		WormBody[] chain = Chain();
-		Assert.Equal(3, chain.Length);
+		Assert.True(chain[2].follower == null);
 		Assert.Equal(w.transform, chain[0].leader);
 		// 4 units to the south in 200 steps, but for the first, taken before it has turned.
 		Assert.Equal(0f, Vector3.Distance(new Vector3(0, 0, 0.04f), w.transform.position), 0.01f);
@@ -165,14 +174,9 @@ public class JobTests {
 		Assert.Equal(0.5f, Fill());
 	}
 
-	internal static WormBody[] Chain() {
-		WormBody first = Object.FindObjectOfType<WormBody>();
-		return new[] { first, first.follower, first.follower.follower };
-	}
-
 	[Fact]
 	public void J9_SpammersAimAtACloneWhileItLives() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Level.Camera(p.transform, 1);
 		Spammer s = Level.Spammer(new Vector3(0, 0, 6), bullet);
 		GameObject template = Level.CloneTemplate();
@@ -189,7 +193,7 @@ public class JobTests {
 
 	[Fact]
 	public void J10_WallStopsBulletsAndPausesItsShip() {
-		StillPlayer(bullet);
+		StillPlayer();
 		PlayerClone g = Level.Ship<PlayerClone>("Guard", new Vector3(-8, 0, 10), 90, "Untagged", 0.02f);
 		g.rateOfTurn = 0;
 		Level.Box("Firewall", new Vector3(0, 0, 2), new Vector3(2, 1, 1)).AddComponent<Wall>().parent = g;

@@ -1,20 +1,13 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static JobTests;
 
 // The rules and branches that the jobs rest on.
-public class RuleTests {
-	GameObject bullet;
-
-	public RuleTests() {
-		Host.Clear();
-		bullet = Level.BulletTemplate();
-	}
+public class RuleTests : LevelTests {
 
 	[Fact]
 	public void GunFiresOncePerPressAndEndsWithItsTenthBullet() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Run(1);
 		Input.SetAxis("RightTrigger", 1);
 		Run(3);
@@ -34,7 +27,7 @@ public class RuleTests {
 
 	[Fact]
 	public void TrojanStaysShownUnderTruesight() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Renderer r = Level.Ship<Trojan>("Trojan", new Vector3(0, 0, 2), 0, "Shattering", 0).GetComponent<Renderer>();
 		Run(555);
 		Assert.False(r.enabled);
@@ -49,7 +42,7 @@ public class RuleTests {
 
 	[Fact]
 	public void SpammerHoldsFireWithoutLineOfSight() {
-		StillPlayer(bullet);
+		StillPlayer();
 		Spammer s = Level.Spammer(new Vector3(0, 0, 6), bullet);
 		Level.Box("Block", Vector3.zero, new Vector3(3, 1, 1));
 		Run(5);
@@ -59,7 +52,7 @@ public class RuleTests {
 
 	[Fact]
 	public void WormChasesNoInvisiblePlayer() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Run(1);
 		p.GainPowerup(Powerups.Invisible);
 		WormHead w = Level.Worm(new Vector3(0, 0, 4));
@@ -70,7 +63,7 @@ public class RuleTests {
 
 	[Fact]
 	public void WormPassesThroughThePlayerForTwoSeconds() {
-		StillPlayer(bullet);
+		StillPlayer();
 		WormHead w = Level.Worm(new Vector3(0, 0, -4.5f));
 		Run(30);
 		Assert.False(w.FollowPlayer);
@@ -82,7 +75,7 @@ public class RuleTests {
 
 	[Fact]
 	public void SegmentHitStunsTheBodyUntilStunDurationAfterTheContact() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Level.Worm(new Vector3(0, 0, 4));
 		Run(200);
 		WormBody[] chain = Chain();
@@ -98,7 +91,7 @@ public class RuleTests {
 
 	[Fact]
 	public void CloneDamagesTheShatteringShipItHits() {
-		Player p = StillPlayer(bullet);
+		Player p = StillPlayer();
 		Level.Camera(p.transform, 1);
 		Trojan t = Level.Ship<Trojan>("Trojan", new Vector3(5, 0, 0), 0, "Shattering", 0);
 		PlayerClone c = Object.Instantiate(Level.CloneTemplate(), new Vector3(5, 0, -1.5f), Quaternion.identity).GetComponent<PlayerClone>();
