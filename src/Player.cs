@@ -15,6 +15,7 @@ public class Player : Ship {
 	private const float POWERUP_MAX_LIFE = 5.0f;
 	private const int MAX_BULLETS = 10;
 	private bool hasShot;
+	private bool wasStopped;
 
 	private List<Spammer> monitors;
 	
@@ -31,10 +32,11 @@ public class Player : Ship {
 		base.Update();
 
 		// Speed is zero only between a collision and the end of the wall turn, so this sound
-		// repeats every frame of that turn.
-		if(speed == 0) {
+		// plays once, on the first frame of that turn.
+		if(speed == 0 && !wasStopped) {
 			GetComponent<AudioSource>().PlayOneShot(sounds[(int)Sounds.Zoopydoop]);
 		}
+		wasStopped = speed == 0;
 
 		if(bPowerups[(int)Powerups.Gun]) {
 			if(bullets <= 0)

@@ -60,10 +60,9 @@ public class Spammer : Ship
         // Followup clone to look at if closer
         if (players.Count > 0)
         {
-            // Once any clone is registered, the nearest clone is always chosen, even over a
-            // visible player, because this starts at infinity rather than at the player's
-            // distance.
-            float cloneDist = float.PositiveInfinity;
+            // A clone is chosen only if nearer than the visible player, or the nearest one while the
+            // player is invisible.
+            float cloneDist = lookTarget != null ? (lookTarget.transform.position - transform.position).sqrMagnitude : float.PositiveInfinity;
             foreach (GameObject g in players)
             {
                 // Squared distance keeps the same ordering without a square root.

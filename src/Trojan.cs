@@ -17,7 +17,7 @@ public class Trojan : Ship {
     }
 
     public override void Update() {
-        if (timer > 0) {
+        if (timer > 0 && !player.IsPowerupAvailable(Powerups.Truesight)) {
             timer -= Time.deltaTime;
         } else if (!player.IsPowerupAvailable(Powerups.Truesight)) {
             // Float overload of Random.Range, so the next blink comes after anywhere from 0 to 11

@@ -31,9 +31,9 @@ public class WormBody : MonoBehaviour {
     public virtual void UpdateBodyPart() {
         if (DoUpdate) {
             Vector3 diffVector = leader.position - transform.position;
-            // Angle is measured in the XZ plane, from z and x.
+            // Angle is measured in the XZ plane, from z and x; as a turn about Y it faces the leader.
             float angle = Mathf.Atan2(diffVector.z, diffVector.x) * Mathf.Rad2Deg;
-            transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
+            transform.rotation = Quaternion.AngleAxis(90 - angle, Vector3.up);
             float distanceToPlayer = Vector3.Distance(leader.position, transform.position);
             // Close the gap only when farther than distanceToLeader, e.g. distance 3 and spacing 1
             // moves the segment 2 units toward its leader.
@@ -62,9 +62,8 @@ public class WormBody : MonoBehaviour {
     public void OnCollisionExit(Collision collision) {
         if (collision.collider.GetComponent<Ship>() != null) {
             head.StunBody(false);
-            // Uses the current DoUpdate, which the head's stun coroutine may already have set back
-            // to true.
-            Physics.IgnoreCollision(collision.collider, GetComponent<Collider>(), DoUpdate);
+            // The collision with that ship stays enabled, even if the stun has already ended.
+            Physics.IgnoreCollision(collision.collider, GetComponent<Collider>(), false);
         }
     }
 

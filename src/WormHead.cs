@@ -79,7 +79,7 @@ public class WormHead : Ship {
         if (doUpdate) {
             float xMove = Random.Range(1, 5);
             float xDir = Mathf.Sign((float)Random.Range(-1, 1));
-            rb.MovePosition(new Vector3(xMove * xDir, 0, 0));
+            rb.MovePosition(transform.position + new Vector3(xMove * xDir, 0, 0));
         }
         return Random.Range(-10, 10);
     }

@@ -62,7 +62,8 @@ public class JobTests : LevelTests {
 		Run(100);
 		Assert.Equal(180f, Yaw(p), 0.6f);
 		Assert.True(p.transform.position.z < 0);
-		Assert.InRange(Played(p, Sounds.Zoopydoop), 10, 40);
+		// Once a stop, not once a frame of it.
+		Assert.Equal(1, Played(p, Sounds.Zoopydoop));
 	}
 
 	[Fact]

@@ -31,12 +31,12 @@ public class RuleTests : LevelTests {
 		Renderer r = Level.Ship<Trojan>("Trojan", new Vector3(0, 0, 2), 0, "Shattering", 0).GetComponent<Renderer>();
 		Run(555);
 		Assert.False(r.enabled);
-		// Truesight, renewed before it runs out, for 32 s: once the blink timer is up, the trojan stays shown.
+		// Truesight, renewed before it runs out, for 32 s: the hidden trojan is shown at once and stays shown.
 		for(int i = 0; i < 1600; i++) {
 			if(i % 200 == 0)
 				p.GainPowerup(Powerups.Truesight);
 			Run(1);
-			Assert.True(i < 600 || r.enabled);
+			Assert.True(r.enabled);
 		}
 	}
 
