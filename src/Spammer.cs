@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Spammer : Ship
 {
-    private List<GameObject> players;
+    private List<GameObject> clones;
     private Player player;
     public GameObject bullet;
     public Transform[] firePoints;
@@ -17,7 +17,7 @@ public class Spammer : Ship
         base.Start();
 
         maxSpeed = 0f;
-        players = new List<GameObject>();
+        clones = new List<GameObject>();
         player = FindObjectOfType<Player>();
         fireTimer = cooldown;
 
@@ -58,12 +58,12 @@ public class Spammer : Ship
             lookTarget = player.gameObject;
 
         // Followup clone to look at if closer
-        if (players.Count > 0)
+        if (clones.Count > 0)
         {
             // A clone is chosen only if nearer than the visible player, or the nearest one while the
             // player is invisible.
             float cloneDist = lookTarget != null ? (lookTarget.transform.position - transform.position).sqrMagnitude : float.PositiveInfinity;
-            foreach (GameObject g in players)
+            foreach (GameObject g in clones)
             {
                 // Squared distance keeps the same ordering without a square root.
                 float dist = (g.transform.position - transform.position).sqrMagnitude;
@@ -145,7 +145,7 @@ public class Spammer : Ship
                 GetComponent<Collider>(),
                 true
             ); // Ignore self collision
-            StartCoroutine(HITME(g));
+            StartCoroutine(ResetCollision(g));
         }
 
         // The timer resets only after firing, so it keeps growing without line of sight and the
@@ -153,7 +153,7 @@ public class Spammer : Ship
         fireTimer = 0f;
     }
 
-    IEnumerator HITME(GameObject g)
+    IEnumerator ResetCollision(GameObject g)
     {
         yield return new WaitForSeconds(0.5f);
         Physics.IgnoreCollision(
@@ -165,11 +165,11 @@ public class Spammer : Ship
 
     public void RegisterClone(GameObject clone)
     {
-        players.Add(clone);
+        clones.Add(clone);
     }
 
     public void UnregisterClone(GameObject clone)
     {
-        players.Remove(clone);
+        clones.Remove(clone);
     }
 }
