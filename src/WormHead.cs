@@ -21,7 +21,7 @@ public class WormHead : Ship {
         // Segments spawn at the head's position and link head to tail; the first one becomes the
         // head's follower.
         for (int i = 0; i < numSegments; ++i) {
-            GameObject newBody = Instantiate(bodyPiece.gameObject, transform.position, transform.rotation) as GameObject;
+            GameObject newBody = Instantiate(bodyPiece.gameObject, transform.position, transform.rotation);
             WormBody body = newBody.GetComponent<WormBody>();
             if (i == 0) {
                 body.leader = transform;
@@ -78,7 +78,7 @@ public class WormHead : Ship {
     public override float ChooseDirection() {
         if (doUpdate) {
             float xMove = Random.Range(1, 5);
-            float xDir = Mathf.Sign((float)Random.Range(-1, 1));
+            float xDir = Mathf.Sign(Random.Range(-1, 1));
             rb.MovePosition(transform.position + new Vector3(xMove * xDir, 0, 0));
         }
         return Random.Range(-10, 10);
