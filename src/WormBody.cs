@@ -34,11 +34,11 @@ public class WormBody : MonoBehaviour {
             // Angle is measured in the XZ plane, from z and x; as a turn about Y it faces the leader.
             float angle = Mathf.Atan2(diffVector.z, diffVector.x) * Mathf.Rad2Deg;
             transform.rotation = Quaternion.AngleAxis(90 - angle, Vector3.up);
-            float distanceToPlayer = Vector3.Distance(leader.position, transform.position);
+            float distance = Vector3.Distance(leader.position, transform.position);
             // Close the gap only when farther than distanceToLeader, e.g. distance 3 and spacing 1
             // moves the segment 2 units toward its leader.
-            if (distanceToPlayer > distanceToLeader) {
-                float distToMove = distanceToPlayer - distanceToLeader;
+            if (distance > distanceToLeader) {
+                float distToMove = distance - distanceToLeader;
                 var xMove = Mathf.Cos(angle * Mathf.Deg2Rad) * distToMove;
                 var zMove = Mathf.Sin(angle * Mathf.Deg2Rad) * distToMove;
                 transform.position = new Vector3(xMove, 0, zMove) + transform.position;
