@@ -22,13 +22,13 @@ public abstract class Ship : MonoBehaviour {
 		doUpdate = true;
 		rb = GetComponent<Rigidbody>();
 		col = GetComponent<Collider>();
-		RigidbodyConstraints turnL = rb.constraints;
+		RigidbodyConstraints constraints = rb.constraints;
 		// A 1 marks an axis that is free to rotate; frozen axes become 0, so with only Y free this
 		// is the up axis.
 		turnConstraints = new Vector3(
-					(turnL & RigidbodyConstraints.FreezeRotationX).Equals(RigidbodyConstraints.FreezeRotationX) ? 0 : 1,
-					(turnL & RigidbodyConstraints.FreezeRotationY).Equals(RigidbodyConstraints.FreezeRotationY) ? 0 : 1,
-					(turnL & RigidbodyConstraints.FreezeRotationZ).Equals(RigidbodyConstraints.FreezeRotationZ) ? 0 : 1);
+					(constraints & RigidbodyConstraints.FreezeRotationX).Equals(RigidbodyConstraints.FreezeRotationX) ? 0 : 1,
+					(constraints & RigidbodyConstraints.FreezeRotationY).Equals(RigidbodyConstraints.FreezeRotationY) ? 0 : 1,
+					(constraints & RigidbodyConstraints.FreezeRotationZ).Equals(RigidbodyConstraints.FreezeRotationZ) ? 0 : 1);
 		speed = maxSpeed;
 	}
 
