@@ -45,7 +45,7 @@ public abstract class LevelTests {
 public class JobTests : LevelTests {
 
 	[Fact]
-	public void J1_FliesForwardAndTurnsByTheAxis() {
+	public void FliesForwardAndTurnsByTheAxis() {
 		Player p = Level.Player(Vector3.zero, bullet);
 		Run(10);
 		Assert.Equal(0.5f, p.transform.position.z, 0.001f);
@@ -56,7 +56,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J2_BouncesOffAPlainWall() {
+	public void BouncesOffAPlainWall() {
 		Player p = Level.Player(Vector3.zero, bullet);
 		Level.Box("Wall", new Vector3(0, 0, 2), new Vector3(4, 1, 1));
 		Run(100);
@@ -67,7 +67,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J3_RamDamagesTheShipAndFliesOn() {
+	public void RamDamagesTheShipAndFliesOn() {
 		Player p = Level.Player(Vector3.zero, bullet);
 		Level.Camera(p.transform, 1);
 		Trojan t = Level.Ship<Trojan>("Trojan", new Vector3(0, 0, 2), 0, "Shattering", 0);
@@ -79,7 +79,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J4_PowerupsLastFiveSecondsButTheGunItsBullets() {
+	public void PowerupsLastFiveSecondsButTheGunItsBullets() {
 		Player p = StillPlayer();
 		Run(1);
 		p.GainPowerup(Powerups.Truesight);
@@ -93,7 +93,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J5_ShootsABulletThatDamagesTheShipItHits() {
+	public void ShootsABulletThatDamagesTheShipItHits() {
 		Player p = Level.Player(Vector3.zero, bullet);
 		Level.Camera(p.transform, 1);
 		Trojan t = Level.Ship<Trojan>("Trojan", new Vector3(0, 0, 3), 0, "Shattering", 0);
@@ -114,7 +114,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J6_SpammerAimsFiresAndDiesIntoTheGun() {
+	public void SpammerAimsFiresAndDiesIntoTheGun() {
 		Player p = Level.Player(new Vector3(0, 0, -6), bullet);
 		Level.Camera(p.transform, 1);
 		Spammer s = Level.Spammer(new Vector3(0, 0, 6), bullet);
@@ -136,7 +136,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J7_TrojanBlinksAndDiesIntoInvisibility() {
+	public void TrojanBlinksAndDiesIntoInvisibility() {
 		Player p = StillPlayer();
 		Level.Camera(p.transform, 1);
 		Trojan t = Level.Ship<Trojan>("Trojan", new Vector3(0, 0, 2), 0, "Shattering", 0);
@@ -158,7 +158,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J8_WormChasesAndDiesFromTheTailUp() {
+	public void WormChasesAndDiesFromTheTailUp() {
 		Player p = StillPlayer();
 		Level.Camera(p.transform, 2);
 		WormHead w = Level.Worm(new Vector3(0, 0, 4));
@@ -176,7 +176,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J9_SpammersAimAtACloneWhileItLives() {
+	public void SpammersAimAtACloneWhileItLives() {
 		Player p = StillPlayer();
 		Level.Camera(p.transform, 1);
 		Spammer s = Level.Spammer(new Vector3(0, 0, 6), bullet);
@@ -193,7 +193,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J10_WallStopsBulletsAndPausesItsShip() {
+	public void WallStopsBulletsAndPausesItsShip() {
 		StillPlayer();
 		PlayerClone g = Level.Ship<PlayerClone>("Guard", new Vector3(-8, 0, 10), 90, "Untagged", 0.02f);
 		g.rateOfTurn = 0;
@@ -210,7 +210,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J11_CameraKeepsItsOffsetAndLooksAtTheTarget() {
+	public void CameraKeepsItsOffsetAndLooksAtTheTarget() {
 		GameObject target = new GameObject("Target");
 		target.transform.rotation = Quaternion.Euler(new Vector3(0, 90, 0));
 		TransformFollower f = Level.Camera(target.transform, 1);
@@ -228,7 +228,7 @@ public class JobTests : LevelTests {
 	}
 
 	[Fact]
-	public void J12_EnemyBarFollowsDeaths() {
+	public void EnemyBarFollowsDeaths() {
 		Level.Camera(new GameObject("Target").transform, 4);
 		Image image = Level.Bar();
 		Run(1);
